@@ -18,15 +18,10 @@ public class LicenseSetting
     private const int ExitCode_CancelUninstall = 2;             //アンインストールをキャンセルした。
 
     /// <summary>
-    /// /u のとき、ライセンス情報を削除するかどうかをユーザーに尋ねます。
+    /// アンインストールモード (/u) として、ライセンス情報を削除するかどうかをユーザーに尋ねます。
     /// </summary>
-    public static int Main(string[] args)
+    public static int Main()
     {
-        if (Array.IndexOf(args, "/u") < 0)
-        {
-            return ExitCode_NotDeleteLisence_Uninstall;
-        }
-
         Console.WriteLine("ライセンス情報を削除しますか？ (Y: 削除する / N: 削除しない / その他: アンインストールを中止する)");
         string answer = (Console.ReadLine() ?? "").Trim();
         if (answer == "Y")
