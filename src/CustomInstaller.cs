@@ -135,9 +135,9 @@ public class CustomInstaller : Installer
             // base.Uninstall wait for the user's choice.
             process.WaitForExit();
 
-            // 2 is the value of ExitCode_CancelUninstall; the other exit codes are treated alike
-            // here.
-            if (process.ExitCode == 2)
+            // Only the cancel exit code stops the uninstall; the other exit codes are treated
+            // alike here.
+            if (process.ExitCode == ExitCode_CancelUninstall)
             {
                 // アンインストールをキャンセルした。
                 result = false;
